@@ -66,11 +66,9 @@ public class DefinitionTests
 
         foreach (var read in new[] { copy, found })
         {
-            Assert.Equal(("def", "a", "2", definition.CreatedAt), (read.Id, read.EntryId, read.Version, read.CreatedAt));
-            Assert.Equal("me", read.Extras["owner"]);
-            Assert.Equal("2024-01-01T00:00:00+02:00", read.Funs[0].Extras["at"]);
+            Assert.Equal(json, serde.Serialize(read));
             Assert.Equal(new SetCondition("yes"), Assert.Single(read.Funs[0].BindInputCmds));
-            Assert.Equal(definition.Trans, read.Trans);
+            Assert.Equal("me", read.Extras["owner"]);
         }
     }
 

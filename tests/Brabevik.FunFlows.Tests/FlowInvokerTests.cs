@@ -143,6 +143,7 @@ public class FlowInvokerTests
         }
         Assert.Equal(1, Result(parent, "after", "runs"));
         Assert.False(parent.HasSubCallings());
+        Assert.Empty((await Invoker.HandleInvocationRecordAsync(sp, begun.ResultValue)).ResultValue);
     }
 
     [Fact]
