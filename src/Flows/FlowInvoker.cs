@@ -36,13 +36,21 @@ public class FlowInvoker : IFlowInvoker
         => RunAsync(sp, storage, definition, instance, ctx => Task.CompletedTask);
 
     /// <summary>
-    /// With no step waiting for the signal, the instance is left as it is.
+    /// With no single step waiting for the signal, the instance is left as it is.
     /// </summary>
     public async Task<FSharpResult<FlowInvocationRecord, IFlowRunError>> SignalCoreAsync(IServiceProvider sp, IFlowInstanceRepo storage, FlowDefinition definition, FlowInstance instance, string signalName, JToken signalValue)
     {
-        if (!instance.IsWaitForSignal(signalName, definition, out var descriptor))
+        FunDescriptor descriptor;
+        try
         {
-            return FSharpResult<FlowInvocationRecord, IFlowRunError>.NewError(new FlowRunError(instance.Id, $"没有Fun在等待信号({signalName})"));
+            if (!instance.IsWaitForSignal(signalName, definition, out descriptor))
+            {
+                throw new Exception($"没有Fun在等待信号({signalName})");
+            }
+        }
+        catch (Exception ex)
+        {
+            return FSharpResult<FlowInvocationRecord, IFlowRunError>.NewError(new FlowRunError(instance.Id, ex.Message));
         }
         return await RunAsync(sp, storage, definition, instance, async ctx =>
         {
@@ -85,7 +93,7 @@ public class FlowInvoker : IFlowInvoker
     public async Task ResetupBlockedAsync(IServiceProvider sp, FlowDefinition definition, FlowInstance instance)
     {
         var ctx = new FlowExecutionContext(sp, funResolver, definition, instance);
-        foreach (var blocked in instance.Blockings.ToList())
+        foreach (var blocked in instance.Blockings)
         {
             await funInvoker.InvokeSetupAsync(ctx, blocked.Value.Descriptor ?? definition.GetFunDescriptor(blocked.Key)!);
         }
