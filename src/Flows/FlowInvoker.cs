@@ -95,7 +95,7 @@ public class FlowInvoker : IFlowInvoker
         var ctx = new FlowExecutionContext(sp, funResolver, definition, instance);
         foreach (var blocked in instance.Blockings)
         {
-            await funInvoker.InvokeSetupAsync(ctx, blocked.Value.Descriptor ?? definition.GetFunDescriptor(blocked.Key)!);
+            await funInvoker.InvokeSetupAsync(ctx, blocked.Value.Descriptor ?? GetTarget(definition, blocked.Key));
         }
     }
 
