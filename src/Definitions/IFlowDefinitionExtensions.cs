@@ -46,18 +46,23 @@ public static class IFlowDefinitionExtensions
         return rtv;
     }
 
-    public static IList<FunDescriptor> GetAncestorsOf(this FlowDefinition definition, FunDescriptor descriptor)
+    /// <summary>
+    /// <paramref name="visited"/> holds the ids already walked, so a transition loop between
+    /// non-entry steps walks each step once.
+    /// </summary>
+    public static IList<FunDescriptor> GetAncestorsOf(this FlowDefinition definition, FunDescriptor descriptor, HashSet<string>? visited = null)
     {
         var rtv = new List<FunDescriptor>();
+        visited ??= new HashSet<string>();
 
         // 1. 获取直属父级
         var directParents = GetParentsOf(definition, descriptor);
         rtv.AddRange(directParents);
 
         // 2. 递归遍历每个父级，获取其所有祖先
-        foreach (var parent in directParents)
+        foreach (var parent in directParents.Where(p => visited.Add(p.FunIdentifier)))
         {
-            var ancestors = GetAncestorsOf(definition, parent);
+            var ancestors = GetAncestorsOf(definition, parent, visited);
             rtv.AddRange(ancestors);
         }
 

@@ -88,5 +88,9 @@ public class DefinitionTests
         Assert.Equal("e", definition.GetEntryPoint().FunIdentifier);
         Assert.Equal(new[] { "a", "b", "e" }, definition.GetAncestorsOf(definition.GetFunDescriptor("c")!).Select(f => f.FunIdentifier));
         Assert.Empty(definition.GetParentsOf(definition.GetEntryPoint()));
+
+        // A retry loop between two non-entry steps: each step is walked once.
+        definition.Trans.Add(new Transition("c", Transition.AUTO_NEXT, "b"));
+        Assert.Equal(new[] { "a", "b", "e", "c" }, definition.GetAncestorsOf(definition.GetFunDescriptor("c")!).Select(f => f.FunIdentifier));
     }
 }
