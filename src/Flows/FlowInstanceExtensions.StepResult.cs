@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Brabevik.FunFlows.Flows;
 
-public static class FlowInstanceExtensions_StepResult {
+public static partial class FlowInstanceExtensions {
 
     /// <summary>
     /// The error text tells a missing step apart from a missing record key. A stored null token

@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Brabevik.FunFlows.Flows;
 
-public static class FlowInstanceExtensions {
+public static partial class FlowInstanceExtensions {
 
     /// <summary>
     /// 设置以下实例的业务代码
