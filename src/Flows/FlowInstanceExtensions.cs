@@ -206,8 +206,7 @@ public static partial class FlowInstanceExtensions {
 
         // Uses the cached descriptor first, then the definition. An identifier found in neither
         // throws.
-        var desc = blockedFun.Value.Descriptor ?? definition.Funs.FirstOrDefault(i => i.FunIdentifier == blockedFun.Key) ?? throw new Exception($"流程定义中无id={blockedFun.Key}的Fun！");
-        funDescriptor = desc;
+        funDescriptor = blockedFun.Value.Descriptor ?? definition.Funs.FirstOrDefault(i => i.FunIdentifier == blockedFun.Key) ?? throw new Exception($"流程定义中无id={blockedFun.Key}的Fun！");
         return true;
     }
 
