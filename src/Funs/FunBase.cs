@@ -29,7 +29,7 @@ public abstract class FunBase : IFun {
     public abstract Task<IFunResult> ExecuteAsync(FunExecutionContext context);
 
     /// <summary>
-    /// 在Fun执行过程中遇到阻塞，然后等到信号后，恢复执行Funz
+    /// 在Fun执行过程中遇到阻塞，然后等到信号后，恢复执行Fun
     /// </summary>
     /// <param name="context"></param>
     /// <returns></returns>
